@@ -6,13 +6,12 @@ using Android.Net;
 using Android.OS;
 using Android.Webkit;
 using Android.Widget;
-using Java.Net;
 using Patient.Mobile.Droid;
 using Debug = System.Diagnostics.Debug;
 using AndroidNet = Android.Net;
-using static Android.Net.NetworkInfo;
 using System.Text.RegularExpressions;
 
+[assembly: Xamarin.Forms.Dependency(typeof(AndroidDownloader))]
 namespace Patient.Mobile.Droid
 {
     public class AndroidDownloader : IDownloader

@@ -4,8 +4,6 @@ using Android.Graphics;
 using Android.Net;
 using Android.Widget;
 using Android.Webkit;
-using Java.IO;
-using Java.Lang;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -13,7 +11,6 @@ using Mobile.UI.Common.CustomRenderer;
 using Patient.Mobile.Droid;
 using Android.App;
 using Android.Views;
-using Java.Interop;
 
 [assembly: ExportRenderer(typeof(HybridWebView), typeof(HybridWebViewRenderer))]
 namespace Patient.Mobile.Droid

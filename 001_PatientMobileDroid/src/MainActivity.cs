@@ -5,13 +5,10 @@ using Android.OS;
 using Android.Runtime;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using AndroidX.Core.App;
-using AndroidX.Core.Content;
 using Android.Util;
 using Android.Content;
 using Android.Graphics;
 using Android.Net;
-using Android.Provider;
 using Plugin.Permissions;
 
 namespace Patient.Mobile.Droid

@@ -1,4 +1,3 @@
-using IXLANO.Core;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel;
-using IXLANO.Core.Helpers;
 using Mobile.UI.Common.CustomRenderer;
 using Mobile.UI.Common.Helpers;
 using Plugin.Permissions;
