@@ -1,7 +1,5 @@
-// Stand-in for Android itself (Mono.Android's types that the app calls); the device is not rebuilt. Activities
-// run in one process that Application.Launch starts, as the launcher does; what an activity asks of the system
-// is recorded, the web view keeps a history and reports its pages to its clients, the download manager queues
-// requests, and toasts and the log go to standard output.
+// Stand-in for Android itself (Mono.Android's types that the app calls); the device is not rebuilt. What an
+// activity asks of the system is recorded; toasts and the log go to standard output.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,9 +12,11 @@ using Android.Runtime;
 using Android.Views;
 using Android.Webkit;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("tests")]
+
 namespace Android.Runtime
 {
-	public enum JniHandleOwnership { DoNotTransfer, TransferLocalRef }
+	public enum JniHandleOwnership { DoNotTransfer }
 
 	public class GeneratedEnumAttribute : Attribute { }
 
@@ -68,7 +68,7 @@ namespace Android.Net
 namespace Android.Content.PM
 {
 	[Flags]
-	public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
+	public enum ConfigChanges { Orientation = 1, ScreenSize = 2 }
 
 	public enum Permission { Denied = -1, Granted = 0 }
 }
@@ -186,7 +186,7 @@ namespace Android.App
 		public void Finish() => ((Application)ApplicationContext).Activities.Remove(this);
 	}
 
-	public enum DownloadVisibility { Visible = 0, VisibleNotifyCompleted = 1 }
+	public enum DownloadVisibility { VisibleNotifyCompleted }
 
 	public class DownloadManager
 	{
@@ -209,21 +209,18 @@ namespace Android.App
 
 			public Android.Net.Uri Uri { get; }
 			public Dictionary<string, string> Headers { get; } = new Dictionary<string, string>();
-			public string Description { get; private set; }
 			public string Title { get; private set; }
-			public bool AllowedOverRoaming { get; private set; } = true;
-			public DownloadVisibility NotificationVisibility { get; private set; }
 			public string Destination { get; private set; }
 
 			public void AddRequestHeader(string header, string value) => Headers[header] = value;
 
-			public void SetDescription(string description) => Description = description;
+			public void SetDescription(string description) { }
 
 			public void SetTitle(string title) => Title = title;
 
-			public void SetAllowedOverRoaming(bool allowed) => AllowedOverRoaming = allowed;
+			public void SetAllowedOverRoaming(bool allowed) { }
 
-			public void SetNotificationVisibility(DownloadVisibility visibility) => NotificationVisibility = visibility;
+			public void SetNotificationVisibility(DownloadVisibility visibility) { }
 
 			public void SetDestinationInExternalPublicDir(string dirType, string subPath) => Destination = dirType + "/" + subPath;
 		}
@@ -248,7 +245,7 @@ namespace Android.Widget
 
 namespace Android.Views
 {
-	public enum ScrollbarStyles { InsideOverlay = 0, OutsideOverlay = 0x2000000 }
+	public enum ScrollbarStyles { OutsideOverlay }
 
 	public enum MotionEventActions { Down = 0, Up = 1 }
 
@@ -303,7 +300,7 @@ namespace Android.Views
 
 namespace Android.Webkit
 {
-	public enum CacheModes { Default = -1, Normal = 0 }
+	public enum CacheModes { Normal }
 
 	public interface IValueCallback
 	{
@@ -321,18 +318,16 @@ namespace Android.Webkit
 
 		public bool JavaScriptEnabled { get; set; }
 		public bool JavaScriptCanOpenWindowsAutomatically { get; set; }
-		public bool SupportMultipleWindows { get; private set; }
 		public bool AllowFileAccessFromFileURLs { get; set; }
 		public bool AllowUniversalAccessFromFileURLs { get; set; }
-		public int TextZoom { get; set; } = 100;
-		public bool AppCacheEnabled { get; private set; }
+		public int TextZoom { get; set; }
 		public CacheModes CacheMode { get; set; }
 		public bool DomStorageEnabled { get; set; }
 		public bool BlockNetworkImage { get; set; }
 
-		public void SetSupportMultipleWindows(bool support) => SupportMultipleWindows = support;
+		public void SetSupportMultipleWindows(bool support) { }
 
-		public void SetAppCacheEnabled(bool enabled) => AppCacheEnabled = enabled;
+		public void SetAppCacheEnabled(bool enabled) { }
 
 		public void SetRenderPriority(RenderPriority priority) { }
 	}
@@ -397,7 +392,7 @@ namespace Android.Webkit
 	{
 		public virtual bool OnShowFileChooser(WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams) => false;
 
-		public virtual void OnPermissionRequest(PermissionRequest request) => request.Deny();
+		public virtual void OnPermissionRequest(PermissionRequest request) { }
 
 		public virtual void OnProgressChanged(WebView view, int newProgress) { }
 
@@ -417,14 +412,11 @@ namespace Android.Webkit
 
 		public PermissionRequest(params string[] resources) => _resources = resources;
 
-		/// <summary>What the page was granted; null until it is answered, empty when denied.</summary>
 		public string[] Granted { get; private set; }
 
 		public string[] GetResources() => _resources;
 
 		public void Grant(string[] resources) => Granted = resources;
-
-		public void Deny() => Granted = new string[0];
 	}
 
 	public class CookieManager

@@ -33,6 +33,10 @@ namespace Patient.Mobile.Tests
 
 		public Android.Webkit.WebView WebView => Renderer.Control;
 
+		public Android.App.DownloadManager DownloadManager => ((Android.App.Application)Android.App.Application.Context).DownloadManager;
+
+		public void Click(string button) => ((IButtonController)Page.FindByName<Button>(button)).SendClicked();
+
 		public bool LoadingShown => Page.FindByName<Frame>("Loading").IsVisible;
 	}
 }

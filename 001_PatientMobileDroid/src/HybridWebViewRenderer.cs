@@ -15,7 +15,7 @@ using Android.Views;
 [assembly: ExportRenderer(typeof(HybridWebView), typeof(HybridWebViewRenderer))]
 namespace Patient.Mobile.Droid
 {
-    public class HybridWebViewRenderer : ViewRenderer<HybridWebView, Android.Webkit.WebView>
+    public class HybridWebViewRenderer : ViewRenderer<HybridWebView, Android.Webkit.WebView>, IDownloadListener
     {
         // ReSharper disable once InconsistentNaming
         HybridWebView _hybridWebView;
@@ -38,7 +38,7 @@ namespace Patient.Mobile.Droid
 
             if (Control == null)
             {
-                SetNativeControl(new Android.Webkit.WebView(_appContext));
+                SetNativeControl(new NativeWebView(this, true));
             }
             if (e.OldElement != null)
             {
@@ -75,11 +75,17 @@ namespace Patient.Mobile.Droid
 
                 _webView.SetWebViewClient(new WebClient(this, hybridWebView.Uri));
                 _webView.SetWebChromeClient(new ChromeClient());
+                _webView.SetDownloadListener(this);
                 _webView.LoadUrl(hybridWebView.Uri);
             }
         }
 
-        class ChromeClient : WebChromeClient
+        public void OnDownloadStart(string url, string userAgent, string contentDisposition, string mimetype, long contentLength)
+        {
+            DependencyService.Get<IDownloader>().DownloadFile(url, Android.OS.Environment.DirectoryDownloads);
+        }
+
+        internal class ChromeClient : WebChromeClient
         {
             private static IValueCallback _mUploadMessage;
             private const int FilechooserResultcode = 1;
@@ -96,6 +102,18 @@ namespace Patient.Mobile.Droid
                 var i = Intent.CreateChooser(intent, "File Chooser");
                 _appActivity.StartActivityForResult(i, FilechooserResultcode);
                 return true;
+            }
+
+            /// <summary>
+            /// Hands the chosen image to the page that opened the chooser, nothing when it was cancelled.
+            /// </summary>
+            public static void OnActivityResult(int requestCode, Result resultCode, Intent data)
+            {
+                if (requestCode == FilechooserResultcode && _mUploadMessage != null)
+                {
+                    _mUploadMessage.OnReceiveValue(FileChooserParams.ParseResult((int)resultCode, data));
+                    _mUploadMessage = null;
+                }
             }
 
             public override void OnPermissionRequest(PermissionRequest request)

@@ -36,5 +36,11 @@ namespace Patient.Mobile.Droid
             PermissionsImplementation.Current.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
+
+        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            base.OnActivityResult(requestCode, resultCode, data);
+            HybridWebViewRenderer.ChromeClient.OnActivityResult(requestCode, resultCode, data);
+        }
     }
 }
