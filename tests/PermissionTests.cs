@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Android.Content.PM;
 using Android.Webkit;
 using Plugin.Permissions;
@@ -11,7 +12,7 @@ namespace Patient.Mobile.Tests
 		[Theory]
 		[InlineData(Permission.Granted, PermissionStatus.Granted, 1)]
 		[InlineData(Permission.Denied, PermissionStatus.Denied, 2)]
-		public void TheCameraIsAskedForEachTimeThePageAppearsUntilGranted(Permission answer, PermissionStatus status, int requests)
+		public async Task TheCameraIsAskedForEachTimeThePageAppearsUntilGranted(Permission answer, PermissionStatus status, int requests)
 		{
 			var app = new StartedApp();
 			var (permissions, requestCode) = Assert.Single(app.Activity.PermissionRequests);
@@ -21,7 +22,7 @@ namespace Patient.Mobile.Tests
 			app.Page.SendDisappearing();
 			app.Page.SendAppearing();
 
-			Assert.Equal(status, CrossPermissions.Current.CheckPermissionStatusAsync<CameraPermission>().Result);
+			Assert.Equal(status, await CrossPermissions.Current.CheckPermissionStatusAsync<CameraPermission>());
 			Assert.Equal(requests, app.Activity.PermissionRequests.Count);
 		}
 
