@@ -9,7 +9,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Platform.Android;
 
 namespace Xamarin.Forms
 {
