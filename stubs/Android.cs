@@ -79,19 +79,17 @@ namespace Android.Content
 	{
 		public const string DownloadService = "download";
 
-		public virtual Context ApplicationContext => Application.Context;
-
 		public void StartActivity(Type type)
 		{
 			var activity = (Activity)Activator.CreateInstance(type);
-			((Application)ApplicationContext).Activities.Add(activity);
+			Application.Context.Activities.Add(activity);
 			activity.OnCreate(null);
 		}
 
-		public object GetSystemService(string name) => name == DownloadService ? ((Application)ApplicationContext).DownloadManager : null;
+		public object GetSystemService(string name) => name == DownloadService ? Application.Context.DownloadManager : null;
 
 		public Permission CheckSelfPermission(string permission) =>
-			((Application)ApplicationContext).Granted.Contains(permission) ? Permission.Granted : Permission.Denied;
+			Application.Context.Granted.Contains(permission) ? Permission.Granted : Permission.Denied;
 	}
 
 	public class Intent
@@ -139,7 +137,7 @@ namespace Android.App
 
 	public class Application : Context
 	{
-		public static Context Context { get; private set; }
+		public static Application Context { get; private set; }
 
 		/// <summary>The activities that this process started and has not finished.</summary>
 		public List<Activity> Activities { get; } = new List<Activity>();
@@ -171,9 +169,9 @@ namespace Android.App
 			for (var i = 0; i < permissions.Length; i++)
 			{
 				if (grantResults[i] == Permission.Granted)
-					((Application)ApplicationContext).Granted.Add(permissions[i]);
+					Application.Context.Granted.Add(permissions[i]);
 				else
-					((Application)ApplicationContext).Granted.Remove(permissions[i]);
+					Application.Context.Granted.Remove(permissions[i]);
 			}
 		}
 
@@ -183,7 +181,7 @@ namespace Android.App
 
 		public void RunOnUiThread(Action action) => action();
 
-		public void Finish() => ((Application)ApplicationContext).Activities.Remove(this);
+		public void Finish() => Application.Context.Activities.Remove(this);
 	}
 
 	public enum DownloadVisibility { VisibleNotifyCompleted }

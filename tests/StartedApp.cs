@@ -25,7 +25,7 @@ namespace Patient.Mobile.Tests
 			// xunit's context would wait for the app's async void camera request, which the user answers later.
 			SynchronizationContext.SetSynchronizationContext(null);
 			Android.App.Application.Launch(typeof(MainActivity).Assembly);
-			Activity = ((Android.App.Application)Android.App.Application.Context).Activities.OfType<MainActivity>().Single();
+			Activity = Android.App.Application.Context.Activities.OfType<MainActivity>().Single();
 			Page = (MainPage)Xamarin.Forms.Application.Current.MainPage;
 			View = Page.FindByName<HybridWebView>("BrowserHybridWebView");
 			Renderer = (HybridWebViewRenderer)Platform.GetRenderer(View);
@@ -33,7 +33,7 @@ namespace Patient.Mobile.Tests
 
 		public Android.Webkit.WebView WebView => Renderer.Control;
 
-		public Android.App.DownloadManager DownloadManager => ((Android.App.Application)Android.App.Application.Context).DownloadManager;
+		public Android.App.DownloadManager DownloadManager => Android.App.Application.Context.DownloadManager;
 
 		public void Click(string button) => ((IButtonController)Page.FindByName<Button>(button)).SendClicked();
 
