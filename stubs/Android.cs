@@ -408,13 +408,19 @@ namespace Android.Webkit
 
 		readonly string[] _resources;
 
-		public PermissionRequest(params string[] resources) => _resources = resources;
+		public PermissionRequest(Android.Net.Uri origin, params string[] resources) => (Origin, _resources) = (origin, resources);
+
+		public Android.Net.Uri Origin { get; }
 
 		public string[] Granted { get; private set; }
+
+		public bool Denied { get; private set; }
 
 		public string[] GetResources() => _resources;
 
 		public void Grant(string[] resources) => Granted = resources;
+
+		public void Deny() => Denied = true;
 	}
 
 	public class CookieManager

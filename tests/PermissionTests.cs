@@ -27,14 +27,18 @@ namespace Patient.Mobile.Tests
 		}
 
 		[Fact]
-		public void APagesCameraAndMicrophoneRequestIsGranted()
+		public void ThePortalsCameraAndMicrophoneRequestIsGrantedAndAnotherSitesDenied()
 		{
 			var app = new StartedApp();
-			var request = new PermissionRequest(PermissionRequest.ResourceVideoCapture, PermissionRequest.ResourceAudioCapture);
+			var request = new PermissionRequest(Android.Net.Uri.Parse("https://portal.example/"), PermissionRequest.ResourceVideoCapture, PermissionRequest.ResourceAudioCapture);
+			var other = new PermissionRequest(Android.Net.Uri.Parse("https://other.example/"), PermissionRequest.ResourceVideoCapture);
 
 			app.WebView.WebChromeClient.OnPermissionRequest(request);
+			app.WebView.WebChromeClient.OnPermissionRequest(other);
 
 			Assert.Equal(request.GetResources(), request.Granted);
+			Assert.Null(other.Granted);
+			Assert.True(other.Denied);
 		}
 	}
 }

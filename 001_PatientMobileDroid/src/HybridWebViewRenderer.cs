@@ -74,7 +74,7 @@ namespace Patient.Mobile.Droid
                 _webView.Settings.BlockNetworkImage = true;
 
                 _webView.SetWebViewClient(new WebClient(this, hybridWebView.Uri));
-                _webView.SetWebChromeClient(new ChromeClient());
+                _webView.SetWebChromeClient(new ChromeClient(hybridWebView.Uri));
                 _webView.SetDownloadListener(this);
                 _webView.LoadUrl(hybridWebView.Uri);
             }
@@ -89,6 +89,12 @@ namespace Patient.Mobile.Droid
         {
             private static IValueCallback _mUploadMessage;
             private const int FilechooserResultcode = 1;
+            readonly string _urlString;
+
+            public ChromeClient(string url)
+            {
+                _urlString = url;
+            }
 
             public override bool OnShowFileChooser(Android.Webkit.WebView webView, IValueCallback filePathCallback, FileChooserParams fileChooserParams)
             {
@@ -120,7 +126,15 @@ namespace Patient.Mobile.Droid
             {
                 _appActivity.RunOnUiThread(() =>
                 {
-                    request.Grant(request.GetResources());
+                    // Only the portal's own pages may use the camera and microphone.
+                    if (new System.Uri(request.Origin.ToString()).GetLeftPart(UriPartial.Authority) == new System.Uri(_urlString).GetLeftPart(UriPartial.Authority))
+                    {
+                        request.Grant(request.GetResources());
+                    }
+                    else
+                    {
+                        request.Deny();
+                    }
                 });
             }   
 
