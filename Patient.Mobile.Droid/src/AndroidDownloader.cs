@@ -30,9 +30,9 @@ namespace Patient.Mobile.Droid
                 //create the download request
                 Android.App.DownloadManager.Request request = new Android.App.DownloadManager.Request(uri);
                 
-                var cookieCount = Android.Webkit.CookieManager.Instance.GetCookie(url);
+                var cookies = Android.Webkit.CookieManager.Instance.GetCookie(url);
                 
-                request.AddRequestHeader("cookie",cookieCount);
+                request.AddRequestHeader("cookie",cookies);
 
                 request.SetDescription("Downloading file...");
                 request.SetTitle(fileName);
