@@ -105,8 +105,7 @@ namespace Patient.Mobile.Droid
                 // Filter to only show results that can be "opened", such as
                 // a file (as opposed to a list of contacts or timezones).
                 // Create the file chooser intent.
-                var i = Intent.CreateChooser(intent, "File Chooser");
-                _appActivity.StartActivityForResult(i, FilechooserResultcode);
+                _appActivity.StartActivityForResult(Intent.CreateChooser(intent, "File Chooser"), FilechooserResultcode);
                 return true;
             }
 
